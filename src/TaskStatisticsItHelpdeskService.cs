@@ -1,0 +1,79 @@
+using GALREVAN.Framework.Common;
+using GALREVAN.Framework.Hangfire;
+using GALREVAN.ProjectManagement.Entities.Constants;
+using GALREVAN.ProjectManagement.Models;
+using GALREVAN.ProjectManagement.ExtendEntities.IT_Helpdesk;
+using System;
+using System.Threading.Tasks;
+
+namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
+{
+    /// <summary>
+    /// Runs the IT helpdesk statistics jobs and exposes their paged reports.
+    /// </summary>
+    public class TaskStatisticsItHelpdeskService : ITaskStatisticsItHelpdeskService
+    {
+        private readonly ITaskStatisticsService _taskStatisticsService;
+        private readonly IEtlTaskStatisticsItHelpdeskByServiceService _eTlTaskStatisticsItHelpdeskByServiceService;
+        private readonly IEtlTaskStatisticsItHelpdeskByTypeService _eTlTaskStatisticsItHelpdeskByTypeService;
+        public TaskStatisticsItHelpdeskService(ITaskStatisticsService taskStatisticsService, IEtlTaskStatisticsItHelpdeskByServiceService eTlTaskStatisticsItHelpdeskByServiceService, IEtlTaskStatisticsItHelpdeskByTypeService eTlTaskStatisticsItHelpdeskByTypeService)
+        {
+            _taskStatisticsService = taskStatisticsService;
+            _eTlTaskStatisticsItHelpdeskByServiceService = eTlTaskStatisticsItHelpdeskByServiceService;
+            _eTlTaskStatisticsItHelpdeskByTypeService = eTlTaskStatisticsItHelpdeskByTypeService;
+        }
+
+        public virtual async Task InsertDataTaskStatisticsItHelpdeskByService(Guid applicationId, int year)
+        {
+            await _eTlTaskStatisticsItHelpdeskByServiceService.InsertDataTaskStatisticsItHelpdeskByService(applicationId, year, TaskType.Task);
+        }
+
+        public virtual async Task<Pagination<ExtendEntities.IT_Helpdesk.EtlTaskStatisticsItHelpdeskByService>> GetAllTaskStatisticsItHelpdeskByService(Guid applicationId, TaskStatisticsQueryModel queryModel)
+        {
+            return await _eTlTaskStatisticsItHelpdeskByServiceService.GetAllTaskStatisticsItHelpdeskByService(applicationId, queryModel);
+        }
+
+        public virtual async Task InsertDataTaskStatisticsItHelpdeskByType(Guid applicationId, int year)
+        {
+            await _eTlTaskStatisticsItHelpdeskByTypeService.InsertDataTaskStatisticsItHelpdeskByType(applicationId, year, TaskType.Task);
+        }
+
+        public virtual async Task<Pagination<EtlTaskStatisticsItHelpdeskByType>> GetAllTaskStatisticsItHelpdeskByType(Guid applicationId, TaskStatisticsQueryModel queryModel)
+        {
+            return await _eTlTaskStatisticsItHelpdeskByTypeService.GetAllTaskStatisticsItHelpdeskByType(applicationId, queryModel);           
+        }
+
+        /// <summary>
+        /// The filter attribute is applied to this job so multiple queued items for it are handled
+        /// by that filter.
+        /// </summary>
+        [DisableMultipleQueuedItemsFilter]
+        public virtual async Task JobInsertDataTaskStatisticsItHelpdesk(Guid applicationId, int? year, bool isAwait)
+        {
+            // Without a year, the current local year is used.
+            var yearStatistic = year ?? DateTime.Now.Year;
+            // With isAwait true, the five rebuilds run one after another and this job finishes
+            // only after all of them.
+            if (isAwait)
+            {
+                await _taskStatisticsService.InsertDataTaskStatistics(applicationId, yearStatistic, TaskType.Task);
+                await _taskStatisticsService.InsertDataTaskStatisticsByPriority(applicationId, yearStatistic, TaskType.Task);
+                // The status-by-project rebuild is given Subtask, while the other four are given
+                // Task.
+                await _taskStatisticsService.InsertDataTaskStatusStatisticsByProject(applicationId, yearStatistic, TaskType.Subtask);
+                await InsertDataTaskStatisticsItHelpdeskByService(applicationId, yearStatistic);
+                await InsertDataTaskStatisticsItHelpdeskByType(applicationId, yearStatistic);
+            }
+            else
+            {
+                _taskStatisticsService.InsertDataTaskStatistics(applicationId, yearStatistic, TaskType.Task);
+                _taskStatisticsService.InsertDataTaskStatisticsByPriority(applicationId, yearStatistic, TaskType.Task);
+                _taskStatisticsService.InsertDataTaskStatusStatisticsByProject(applicationId, yearStatistic, TaskType.Subtask);
+                InsertDataTaskStatisticsItHelpdeskByService(applicationId, yearStatistic);
+                InsertDataTaskStatisticsItHelpdeskByType(applicationId, yearStatistic);
+            }
+            await Task.Delay(0);
+        }
+        
+    }
+}
