@@ -18,7 +18,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 {
     /// <summary>
     /// Keeps helpdesk task counts per month, project and service value, built from the metadata
-    /// statistics procedure with the "Service" metadata code.
+    /// statistics procedure with the "Service" metadata field.
     /// </summary>
     public class EtlTaskStatisticsItHelpdeskByServiceService : BaseEtlTaskStatisticsService, IEtlTaskStatisticsItHelpdeskByServiceService
     {
@@ -98,7 +98,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 applicationId,
                 year,
                 taskType,
-                metadataCode = "Service",
+                metadataFieldName = "Service",
             }, commandType: CommandType.StoredProcedure);
         }
     }

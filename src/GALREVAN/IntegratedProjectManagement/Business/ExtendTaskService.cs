@@ -2,7 +2,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using GALREVAN.Framework.Business;
 using GALREVAN.Framework.Common;
-using GALREVAN.Framework.Common.Exceptions;
 using GALREVAN.Identity.Business;
 using GALREVAN.Identity.Common;
 using GALREVAN.ProjectManagement.Business;
