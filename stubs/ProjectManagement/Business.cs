@@ -77,7 +77,7 @@ namespace GALREVAN.ProjectManagement.Business
     {
         public TaskViewModel Create(ProjectTask task)
         {
-            return new TaskViewModel { Id = task.Id, ProjectId = task.ProjectId, Name = task.Name, Type = task.Type, Status = task.Status, Priority = task.Priority };
+            return new TaskViewModel { Id = task.Id, Name = task.Name };
         }
     }
 

@@ -18,10 +18,6 @@ namespace GALREVAN.ProjectManagement.Models
     public class TaskViewModel
     {
         public Guid Id { get; set; }
-        public Guid ProjectId { get; set; }
         public string Name { get; set; }
-        public string Type { get; set; }
-        public int Status { get; set; }
-        public int Priority { get; set; }
     }
 }
