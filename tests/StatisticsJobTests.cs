@@ -158,21 +158,14 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
             {
                 await _services.Service<ITaskStatisticsService>().JobInsertDataTaskStatisticsInsight(applicationId, year);
             }
-            using (var scope = _services.CreateScope())
-            {
-                var db = scope.ServiceProvider.GetRequiredService<ProjectMngDbContext>();
-                await db.Tasks.Where(x => x.ApplicationId == _applicationId && x.CreatedDate.Year == 2025).Take(1).ExecuteDeleteAsync();
-            }
+            await _services.Service<ProjectMngDbContext>().Tasks.Where(x => x.ApplicationId == _applicationId && x.CreatedDate.Year == 2025).Take(1).ExecuteDeleteAsync();
             await _services.Service<ITaskStatisticsService>().JobInsertDataTaskStatisticsInsight(_applicationId, 2025);
 
-            using (var scope = _services.CreateScope())
-            {
-                var db = scope.ServiceProvider.GetRequiredService<ProjectReportDbContext>();
-                Assert.Equal(new[] { (2024, 1), (2025, 1) }, await db.EtlTaskStatistics.Where(x => x.ApplicationId == _applicationId)
-                    .OrderBy(x => x.Year).Select(x => ValueTuple.Create(x.Year, x.NumberTasks)).ToArrayAsync());
-                Assert.Equal(2, await db.EtlTaskStatisticsByStatus.CountAsync(x => x.ApplicationId == _applicationId));
-                Assert.Equal(1, await db.EtlTaskStatisticsByPriority.CountAsync(x => x.ApplicationId == otherApplicationId));
-            }
+            var db = _services.Service<ProjectReportDbContext>();
+            Assert.Equal(new[] { (2024, 1), (2025, 1) }, await db.EtlTaskStatistics.Where(x => x.ApplicationId == _applicationId)
+                .OrderBy(x => x.Year).Select(x => ValueTuple.Create(x.Year, x.NumberTasks)).ToArrayAsync());
+            Assert.Equal(2, await db.EtlTaskStatisticsByStatus.CountAsync(x => x.ApplicationId == _applicationId));
+            Assert.Equal(1, await db.EtlTaskStatisticsByPriority.CountAsync(x => x.ApplicationId == otherApplicationId));
         }
 
         [Theory]
