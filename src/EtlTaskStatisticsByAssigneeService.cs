@@ -55,8 +55,9 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             {
                 foreach (var ass in listAssignee)
                 {
-                    // Builds the distinct union of units, e.g. [A,B] and [B,C] give A, B, C.
-                    assigneeUnits = assigneeUnits.Concat(ass).Distinct().ToList();
+                    // Builds the distinct union of units, e.g. [A,B] and [B,C] give A, B, C; a row
+                    // whose assignee text gave no list adds none.
+                    assigneeUnits = assigneeUnits.Concat(ass ?? new List<string>()).Distinct().ToList();
                 }
             }
 
@@ -67,7 +68,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 {
                     // A row listing several units is counted once for each of them, so the
                     // per-unit totals can add up to more than the number of tasks.
-                    var listByUnit = data.Where(w => w.AssigneeObj.Contains(assigneeUnit)).ToList();
+                    var listByUnit = data.Where(w => w.AssigneeObj != null && w.AssigneeObj.Contains(assigneeUnit)).ToList();
                     if (listByUnit != null && listByUnit.Any())
                     {
                         // Rows with the same year, month and project within one unit are merged by

@@ -13,8 +13,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
         Task InsertDataTaskStatisticsItHelpdeskByType(Guid applicationId, int year);
         Task<Pagination<EtlTaskStatisticsItHelpdeskByType>> GetAllTaskStatisticsItHelpdeskByType(Guid applicationId, TaskStatisticsQueryModel queryModel);
         /// <summary>
-        /// The year is nullable, so the job can run without a given year. isAwait controls whether
-        /// the caller waits for completion.
+        /// The year is nullable, so the job can run without a given year. The caller waits for
+        /// completion whatever isAwait is.
         /// </summary>
         Task JobInsertDataTaskStatisticsItHelpdesk(Guid applicationId, int? year, bool isAwait);
     }

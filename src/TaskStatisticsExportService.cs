@@ -54,11 +54,10 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 
             string webRootPath = _environment.WebRootPath;
             MemoryStream memoryStream = new MemoryStream();
-            // The template is copied to a fixed working file name and that copy is loaded, so the
-            // template itself is never modified. Two exports running at once share the same
-            // working file.
+            // The template is copied to a working file of this export's own and that copy is loaded,
+            // so the template itself is never modified.
             string sFile = Path.Combine(webRootPath, "TemplateFile", "1.Template_thong_ke_cong_viec_theo_to_truong.xlsx");
-            string fFile = Path.Combine(webRootPath, "TemplateFile", "1.Template_thong_ke_cong_viec_theo_to_truong_virtual.xlsx");
+            string fFile = Path.Combine(webRootPath, "TemplateFile", $"1.Template_thong_ke_cong_viec_theo_to_truong_{Guid.NewGuid()}_virtual.xlsx");
             File.Copy(sFile, fFile, true);
             Workbook workbook = new Workbook();
             try
@@ -130,7 +129,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             string webRootPath = _environment.WebRootPath;
             MemoryStream memoryStream = new MemoryStream();
             string sFile = Path.Combine(webRootPath, "TemplateFile", "3.Template_thong_ke_cong_viec_theo_trang_thai.xlsx");
-            string fFile = Path.Combine(webRootPath, "TemplateFile", "3.Template_thong_ke_cong_viec_theo_trang_thai_virtual.xlsx");
+            string fFile = Path.Combine(webRootPath, "TemplateFile", $"3.Template_thong_ke_cong_viec_theo_trang_thai_{Guid.NewGuid()}_virtual.xlsx");
             File.Copy(sFile, fFile, true);
             Workbook workbook = new Workbook();
             try

@@ -52,8 +52,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
         {
             // Without a year, the current local year is used.
             var yearStatistic = year ?? DateTime.Now.Year;
-            // With isAwait true, the five rebuilds run one after another and this job finishes
-            // only after all of them.
+            // Either way the five rebuilds run one after another, as they share this scope's
+            // report context, and this job finishes only after all of them.
             if (isAwait)
             {
                 await _taskStatisticsService.InsertDataTaskStatistics(applicationId, yearStatistic, TaskType.Task);
@@ -66,11 +66,11 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             }
             else
             {
-                _taskStatisticsService.InsertDataTaskStatistics(applicationId, yearStatistic, TaskType.Task);
-                _taskStatisticsService.InsertDataTaskStatisticsByPriority(applicationId, yearStatistic, TaskType.Task);
-                _taskStatisticsService.InsertDataTaskStatusStatisticsByProject(applicationId, yearStatistic, TaskType.Subtask);
-                InsertDataTaskStatisticsItHelpdeskByService(applicationId, yearStatistic);
-                InsertDataTaskStatisticsItHelpdeskByType(applicationId, yearStatistic);
+                await _taskStatisticsService.InsertDataTaskStatistics(applicationId, yearStatistic, TaskType.Task);
+                await _taskStatisticsService.InsertDataTaskStatisticsByPriority(applicationId, yearStatistic, TaskType.Task);
+                await _taskStatisticsService.InsertDataTaskStatusStatisticsByProject(applicationId, yearStatistic, TaskType.Subtask);
+                await InsertDataTaskStatisticsItHelpdeskByService(applicationId, yearStatistic);
+                await InsertDataTaskStatisticsItHelpdeskByType(applicationId, yearStatistic);
             }
             await Task.Delay(0);
         }

@@ -19,7 +19,10 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
                 new ProjectTask { CreatedDate = new DateTime(2025, 3, 1), Status = 9, Assignee = "[\"Tổ 2\"]" });
             await _services.Service<ITaskStatisticsService>().JobInsertDataTaskStatistics(_applicationId, 2025);
 
-            using var stream = await export(_services.Service<ITaskStatisticsExportService>());
+            // Eight requests export at once; each must work on its own copy of the template.
+            var streams = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Task.Run(() => export(_services.Service<ITaskStatisticsExportService>()))));
+            Assert.All(streams, Assert.NotNull);
+            using var stream = streams[0];
 
             Assert.Empty(Directory.GetFiles(Path.Combine(_services.Service<IWebHostEnvironment>().WebRootPath, "TemplateFile"), "*_virtual.xlsx"));
             var workbook = new XLWorkbook(new MemoryStream(stream.ToArray()));

@@ -32,6 +32,8 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
                 NewTask(3, status: 1, assignee: "[\"A\",\"B\"]", year: year),
                 NewTask(3, status: 1, assignee: "[\"B\",\"A\"]", year: year),
                 NewTask(3, status: 1, assignee: "[\"B\"]", year: year),
+                // Assignee text that is not a list gives no unit and does not stop the rebuild.
+                NewTask(3, status: 1, assignee: "\"C\"", year: year),
                 NewTask(4, status: 3, year: year),
                 NewTask(3, status: 1, assignee: "[\"A\"]", year: year - 1));
 
@@ -44,7 +46,7 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
 
             var byStatus = await _services.Service<IEtlTaskStatisticsByStatusService>().GetAllTaskStatisticsByStatus(_applicationId,
                 new TaskStatisticsByStatusQueryModel { CurrentPage = 1, PageSize = 10, Sort = "Month" });
-            Assert.Equal(new[] { "3:1:3", "4:3:1" }, byStatus.Content.Select(x => $"{x.Month}:{x.Status}:{x.NumberTasks}"));
+            Assert.Equal(new[] { "3:1:4", "4:3:1" }, byStatus.Content.Select(x => $"{x.Month}:{x.Status}:{x.NumberTasks}"));
         }
 
         [Fact]
@@ -82,13 +84,15 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
             return tasks;
         }
 
-        [Fact]
-        public async Task JobInsertDataTaskStatisticsItHelpdesk_counts_tasks_subtask_statuses_and_metadata_values()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task JobInsertDataTaskStatisticsItHelpdesk_counts_tasks_subtask_statuses_and_metadata_values(bool isAwait)
         {
             var emailService = Guid.NewGuid();
             await AddHelpdeskTasksAsync(emailService);
 
-            await _services.Service<ITaskStatisticsItHelpdeskService>().JobInsertDataTaskStatisticsItHelpdesk(_applicationId, 2025, true);
+            await _services.Service<ITaskStatisticsItHelpdeskService>().JobInsertDataTaskStatisticsItHelpdesk(_applicationId, 2025, isAwait);
 
             var query = new TaskStatisticsQueryModel { CurrentPage = 1, PageSize = 10, Year = 2025 };
             var overall = await _services.Service<ITaskStatisticsService>().GetAllTaskStatistics(_applicationId, query);
@@ -180,6 +184,8 @@ namespace GALREVAN.IntegratedProjectManagement.Tests
                 ($"Settings:{_applicationId}:ProjectReportDbSettings:ConnectionString", perApplication ? connection("per-application") : null),
                 ("Settings:Default:ProjectReportDbSettings:ConnectionString", hasDefault ? connection("default") : null),
                 ("ProjectReportDbSettings:ConnectionString", connection("section")));
+            // A job without a request uses the container first; the request's own setting still holds after it.
+            services.Service<ProjectReportDbContext>();
             using var scope = services.CreateScope();
             var context = new DefaultHttpContext();
             if (header)

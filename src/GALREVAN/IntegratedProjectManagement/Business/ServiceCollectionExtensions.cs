@@ -20,9 +20,9 @@ namespace GALREVAN.IntegratedProjectManagement.Business
             var pmReportServiceDbSetting = configuration.GetDefaultSetting<ProjectReportDbSettings>();
             if (pmReportServiceDbSetting != null && !string.IsNullOrWhiteSpace(pmReportServiceDbSetting.ConnectionString))
             {
-                // The options lambda runs when the pool builds a context instance, so the
-                // connection is picked from whichever request is current at that moment.
-                services.AddDbContextPool<ProjectReportDbContext>((serviceProvider, optionsBuilder) =>
+                // The options lambda runs for each scope, so the connection is picked from the
+                // request that scope serves.
+                services.AddDbContext<ProjectReportDbContext>((serviceProvider, optionsBuilder) =>
                 {
                     var connectionString = pmReportServiceDbSetting.ConnectionString;
                     var httpContextAccessor = serviceProvider.GetService<Microsoft.AspNetCore.Http.IHttpContextAccessor>();
