@@ -44,7 +44,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
         /// </summary>
         public virtual async Task InsertDataTaskStatisticsByAssignee(Guid applicationId, int year)
         {
-            var data = await SelectDataTaskStatisticsByAssignee(applicationId, year);
+            // A row whose assignee text gave no list has no unit to be counted under.
+            var data = (await SelectDataTaskStatisticsByAssignee(applicationId, year)).Where(x => x.AssigneeObj != null).ToList();
             var rows = _dbContext.EtlTaskStatisticsByAssignee.Where(x => x.ApplicationId == applicationId && x.Year == year);
             // Removal is only staged; if the procedure returns nothing, the year is still emptied
             // on save.
@@ -55,9 +56,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             {
                 foreach (var ass in listAssignee)
                 {
-                    // Builds the distinct union of units, e.g. [A,B] and [B,C] give A, B, C; a row
-                    // whose assignee text gave no list adds none.
-                    assigneeUnits = assigneeUnits.Concat(ass ?? new List<string>()).Distinct().ToList();
+                    // Builds the distinct union of units, e.g. [A,B] and [B,C] give A, B, C.
+                    assigneeUnits = assigneeUnits.Concat(ass).Distinct().ToList();
                 }
             }
 
@@ -68,7 +68,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 {
                     // A row listing several units is counted once for each of them, so the
                     // per-unit totals can add up to more than the number of tasks.
-                    var listByUnit = data.Where(w => w.AssigneeObj != null && w.AssigneeObj.Contains(assigneeUnit)).ToList();
+                    var listByUnit = data.Where(w => w.AssigneeObj.Contains(assigneeUnit)).ToList();
                     if (listByUnit != null && listByUnit.Any())
                     {
                         // Rows with the same year, month and project within one unit are merged by
