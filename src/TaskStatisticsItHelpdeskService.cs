@@ -14,33 +14,33 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
     public class TaskStatisticsItHelpdeskService : ITaskStatisticsItHelpdeskService
     {
         private readonly ITaskStatisticsService _taskStatisticsService;
-        private readonly IEtlTaskStatisticsItHelpdeskByServiceService _eTlTaskStatisticsItHelpdeskByServiceService;
-        private readonly IEtlTaskStatisticsItHelpdeskByTypeService _eTlTaskStatisticsItHelpdeskByTypeService;
-        public TaskStatisticsItHelpdeskService(ITaskStatisticsService taskStatisticsService, IEtlTaskStatisticsItHelpdeskByServiceService eTlTaskStatisticsItHelpdeskByServiceService, IEtlTaskStatisticsItHelpdeskByTypeService eTlTaskStatisticsItHelpdeskByTypeService)
+        private readonly IEtlTaskStatisticsItHelpdeskByServiceService _etlTaskStatisticsItHelpdeskByServiceService;
+        private readonly IEtlTaskStatisticsItHelpdeskByTypeService _etlTaskStatisticsItHelpdeskByTypeService;
+        public TaskStatisticsItHelpdeskService(ITaskStatisticsService taskStatisticsService, IEtlTaskStatisticsItHelpdeskByServiceService etlTaskStatisticsItHelpdeskByServiceService, IEtlTaskStatisticsItHelpdeskByTypeService etlTaskStatisticsItHelpdeskByTypeService)
         {
             _taskStatisticsService = taskStatisticsService;
-            _eTlTaskStatisticsItHelpdeskByServiceService = eTlTaskStatisticsItHelpdeskByServiceService;
-            _eTlTaskStatisticsItHelpdeskByTypeService = eTlTaskStatisticsItHelpdeskByTypeService;
+            _etlTaskStatisticsItHelpdeskByServiceService = etlTaskStatisticsItHelpdeskByServiceService;
+            _etlTaskStatisticsItHelpdeskByTypeService = etlTaskStatisticsItHelpdeskByTypeService;
         }
 
         public virtual async Task InsertDataTaskStatisticsItHelpdeskByService(Guid applicationId, int year)
         {
-            await _eTlTaskStatisticsItHelpdeskByServiceService.InsertDataTaskStatisticsItHelpdeskByService(applicationId, year, TaskType.Task);
+            await _etlTaskStatisticsItHelpdeskByServiceService.InsertDataTaskStatisticsItHelpdeskByService(applicationId, year, TaskType.Task);
         }
 
         public virtual async Task<Pagination<ExtendEntities.IT_Helpdesk.EtlTaskStatisticsItHelpdeskByService>> GetAllTaskStatisticsItHelpdeskByService(Guid applicationId, TaskStatisticsQueryModel queryModel)
         {
-            return await _eTlTaskStatisticsItHelpdeskByServiceService.GetAllTaskStatisticsItHelpdeskByService(applicationId, queryModel);
+            return await _etlTaskStatisticsItHelpdeskByServiceService.GetAllTaskStatisticsItHelpdeskByService(applicationId, queryModel);
         }
 
         public virtual async Task InsertDataTaskStatisticsItHelpdeskByType(Guid applicationId, int year)
         {
-            await _eTlTaskStatisticsItHelpdeskByTypeService.InsertDataTaskStatisticsItHelpdeskByType(applicationId, year, TaskType.Task);
+            await _etlTaskStatisticsItHelpdeskByTypeService.InsertDataTaskStatisticsItHelpdeskByType(applicationId, year, TaskType.Task);
         }
 
         public virtual async Task<Pagination<EtlTaskStatisticsItHelpdeskByType>> GetAllTaskStatisticsItHelpdeskByType(Guid applicationId, TaskStatisticsQueryModel queryModel)
         {
-            return await _eTlTaskStatisticsItHelpdeskByTypeService.GetAllTaskStatisticsItHelpdeskByType(applicationId, queryModel);           
+            return await _etlTaskStatisticsItHelpdeskByTypeService.GetAllTaskStatisticsItHelpdeskByType(applicationId, queryModel);           
         }
 
         /// <summary>

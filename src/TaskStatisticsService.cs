@@ -18,34 +18,34 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
     public class TaskStatisticsService : ITaskStatisticsService
     {
         private readonly ProjectMngDbContext _dbContext;
-        private readonly IEtlTaskStatisticsByAssigneeService _eTlTaskStatisticsByAssigneeService;
-        private readonly IEtlTaskStatisticsByStatusService _eTlTaskStatisticsByStatusService;
-        private readonly IEtlTaskStatisticsService _eTlTaskStatisticsService;
-        private readonly IEtlTaskStatisticsByPriorityService _eTlTaskStatisticsByPriorityService;
-        private readonly IEtlTaskStatusStatisticsByProjectService _eTlTaskStatusStatisticsByProjectService;
+        private readonly IEtlTaskStatisticsByAssigneeService _etlTaskStatisticsByAssigneeService;
+        private readonly IEtlTaskStatisticsByStatusService _etlTaskStatisticsByStatusService;
+        private readonly IEtlTaskStatisticsService _etlTaskStatisticsService;
+        private readonly IEtlTaskStatisticsByPriorityService _etlTaskStatisticsByPriorityService;
+        private readonly IEtlTaskStatusStatisticsByProjectService _etlTaskStatusStatisticsByProjectService;
 
-        public TaskStatisticsService(ProjectMngDbContext dbContext, IEtlTaskStatisticsByAssigneeService eTlTaskStatisticsByAssigneeService,
-            IEtlTaskStatisticsByStatusService eTlTaskStatisticsByStatusService,
-            IEtlTaskStatisticsService eTlTaskStatisticsService,
-            IEtlTaskStatisticsByPriorityService eTlTaskStatisticsByPriorityService,
-            IEtlTaskStatusStatisticsByProjectService eTlTaskStatusStatisticsByProjectService)
+        public TaskStatisticsService(ProjectMngDbContext dbContext, IEtlTaskStatisticsByAssigneeService etlTaskStatisticsByAssigneeService,
+            IEtlTaskStatisticsByStatusService etlTaskStatisticsByStatusService,
+            IEtlTaskStatisticsService etlTaskStatisticsService,
+            IEtlTaskStatisticsByPriorityService etlTaskStatisticsByPriorityService,
+            IEtlTaskStatusStatisticsByProjectService etlTaskStatusStatisticsByProjectService)
         {
             _dbContext = dbContext;
-            _eTlTaskStatisticsByAssigneeService = eTlTaskStatisticsByAssigneeService;
-            _eTlTaskStatisticsByStatusService = eTlTaskStatisticsByStatusService;
-            _eTlTaskStatisticsService = eTlTaskStatisticsService;
-            _eTlTaskStatisticsByPriorityService = eTlTaskStatisticsByPriorityService;
-            _eTlTaskStatusStatisticsByProjectService = eTlTaskStatusStatisticsByProjectService;
+            _etlTaskStatisticsByAssigneeService = etlTaskStatisticsByAssigneeService;
+            _etlTaskStatisticsByStatusService = etlTaskStatisticsByStatusService;
+            _etlTaskStatisticsService = etlTaskStatisticsService;
+            _etlTaskStatisticsByPriorityService = etlTaskStatisticsByPriorityService;
+            _etlTaskStatusStatisticsByProjectService = etlTaskStatusStatisticsByProjectService;
         }
 
         public virtual async Task InsertDataTaskStatisticsByAssignee(Guid applicationId, int year)
         {
-            await _eTlTaskStatisticsByAssigneeService.InsertDataTaskStatisticsByAssignee(applicationId, year);
+            await _etlTaskStatisticsByAssigneeService.InsertDataTaskStatisticsByAssignee(applicationId, year);
         }
 
         public virtual async Task InsertDataTaskStatisticsByStatus(Guid applicationId, int year)
         {
-            await _eTlTaskStatisticsByStatusService.InsertDataTaskStatisticsByStatus(applicationId, year);
+            await _etlTaskStatisticsByStatusService.InsertDataTaskStatisticsByStatus(applicationId, year);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 
         public virtual async Task InsertDataTaskStatistics(Guid applicationId, int year, string taskType)
         {
-            await _eTlTaskStatisticsService.InsertDataTaskStatistics(applicationId, year, taskType);
+            await _etlTaskStatisticsService.InsertDataTaskStatistics(applicationId, year, taskType);
         }
 
         /// <summary>
@@ -98,27 +98,27 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 
         public virtual async Task<Pagination<EtlTaskStatistics>> GetAllTaskStatistics(Guid applicationId, TaskStatisticsQueryModel queryModel)
         {
-            return await _eTlTaskStatisticsService.GetAllTaskStatistics(applicationId, queryModel);
+            return await _etlTaskStatisticsService.GetAllTaskStatistics(applicationId, queryModel);
         }
 
         public virtual async Task InsertDataTaskStatisticsByPriority(Guid applicationId, int year, string taskType)
         {
-            await _eTlTaskStatisticsByPriorityService.InsertDataTaskStatisticsByPriority(applicationId, year, taskType);
+            await _etlTaskStatisticsByPriorityService.InsertDataTaskStatisticsByPriority(applicationId, year, taskType);
         }
 
         public virtual async Task<Pagination<EtlTaskStatisticsByPriority>> GetAllTaskStatisticsByPriority(Guid applicationId, TaskStatisticsQueryModel queryModel)
         {
-            return await _eTlTaskStatisticsByPriorityService.GetAllTaskStatisticsByPriority(applicationId, queryModel);
+            return await _etlTaskStatisticsByPriorityService.GetAllTaskStatisticsByPriority(applicationId, queryModel);
         }
 
         public virtual async Task InsertDataTaskStatusStatisticsByProject(Guid applicationId, int year, string taskType)
         {
-            await _eTlTaskStatusStatisticsByProjectService.InsertDataTaskStatusStatisticsByProject(applicationId, year, taskType);
+            await _etlTaskStatusStatisticsByProjectService.InsertDataTaskStatusStatisticsByProject(applicationId, year, taskType);
         }
 
         public virtual async Task<Pagination<EtlTaskStatusStatisticsByProject>> GetAllTaskStatusStatisticsByProject(Guid applicationId, TaskStatisticsQueryModel queryModel)
         {
-            return await _eTlTaskStatusStatisticsByProjectService.GetAllTaskStatusStatisticsByProject(applicationId, queryModel);
+            return await _etlTaskStatusStatisticsByProjectService.GetAllTaskStatusStatisticsByProject(applicationId, queryModel);
         }
     }
 }
