@@ -54,10 +54,10 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             var listAssignee = data.Select(s => s.AssigneeObj).ToList();
             if (listAssignee != null && listAssignee.Any())
             {
-                foreach (var ass in listAssignee)
+                foreach (var assignees in listAssignee)
                 {
                     // Builds the distinct union of units, e.g. [A,B] and [B,C] give A, B, C.
-                    assigneeUnits = assigneeUnits.Concat(ass).Distinct().ToList();
+                    assigneeUnits = assigneeUnits.Concat(assignees).Distinct().ToList();
                 }
             }
 

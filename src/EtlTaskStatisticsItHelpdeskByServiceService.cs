@@ -54,8 +54,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
         {
             // Source rows are read before the year's stored rows are marked for removal.
             var data = await SelectDataTaskStatisticsItHelpdeskByService(applicationId, year, taskType);
-            var taskStatusStatisticsByProjects = _dbContext.EtlTaskStatisticsItHelpdeskByService.Where(x => x.ApplicationId == applicationId && x.Year == year);
-            _dbContext.EtlTaskStatisticsItHelpdeskByService.RemoveRange(taskStatusStatisticsByProjects);
+            var rows = _dbContext.EtlTaskStatisticsItHelpdeskByService.Where(x => x.ApplicationId == applicationId && x.Year == year);
+            _dbContext.EtlTaskStatisticsItHelpdeskByService.RemoveRange(rows);
 
             // Rows sharing month, year, project, metadata values, value text and application are
             // merged into one row with their task counts summed, so the same key never appears

@@ -55,10 +55,10 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             // Reading new data first means an exception from the procedure aborts before any
             // stored rows are touched.
             var data = await SelectDataTaskStatistics(applicationId, year, taskType);
-            var taskStatusStatisticsByProjects = _dbContext.EtlTaskStatistics.Where(x => x.ApplicationId == applicationId && x.Year == year);
+            var rows = _dbContext.EtlTaskStatistics.Where(x => x.ApplicationId == applicationId && x.Year == year);
             // Every row for this application and year is dropped whatever the task type, so a
             // refresh with one task type replaces results built with another.
-            _dbContext.EtlTaskStatistics.RemoveRange(taskStatusStatisticsByProjects);
+            _dbContext.EtlTaskStatistics.RemoveRange(rows);
             _dbContext.EtlTaskStatistics.AddRange(data);
             await _dbContext.SaveChangesAsync();
         }

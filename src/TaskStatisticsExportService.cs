@@ -56,13 +56,13 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             MemoryStream memoryStream = new MemoryStream();
             // The template is copied to a working file of this export's own and that copy is loaded,
             // so the template itself is never modified.
-            string sFile = Path.Combine(webRootPath, "TemplateFile", "1.Template_thong_ke_cong_viec_theo_to_truong.xlsx");
-            string fFile = Path.Combine(webRootPath, "TemplateFile", $"1.Template_thong_ke_cong_viec_theo_to_truong_{Guid.NewGuid()}_virtual.xlsx");
-            File.Copy(sFile, fFile, true);
+            string templateFile = Path.Combine(webRootPath, "TemplateFile", "1.Template_thong_ke_cong_viec_theo_to_truong.xlsx");
+            string workingFile = Path.Combine(webRootPath, "TemplateFile", $"1.Template_thong_ke_cong_viec_theo_to_truong_{Guid.NewGuid()}_virtual.xlsx");
+            File.Copy(templateFile, workingFile, true);
             Workbook workbook = new Workbook();
             try
             {
-                workbook.LoadFromFile(fFile);
+                workbook.LoadFromFile(workingFile);
                 Worksheet sheet = workbook.Worksheets[0];
                 var tableRow = CreateStyleTableRow(workbook);
 
@@ -103,7 +103,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 // On failure the working copy is deleted too, so no partial file remains in the
                 // template folder.
                 workbook.Dispose();
-                File.Delete(fFile);
+                File.Delete(workingFile);
                 return null;
             }
 
@@ -112,7 +112,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             workbook.SaveToStream(memoryStream);
 
             workbook.Dispose();
-            File.Delete(fFile);
+            File.Delete(workingFile);
 
             return memoryStream;
         }
@@ -128,13 +128,13 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 
             string webRootPath = _environment.WebRootPath;
             MemoryStream memoryStream = new MemoryStream();
-            string sFile = Path.Combine(webRootPath, "TemplateFile", "3.Template_thong_ke_cong_viec_theo_trang_thai.xlsx");
-            string fFile = Path.Combine(webRootPath, "TemplateFile", $"3.Template_thong_ke_cong_viec_theo_trang_thai_{Guid.NewGuid()}_virtual.xlsx");
-            File.Copy(sFile, fFile, true);
+            string templateFile = Path.Combine(webRootPath, "TemplateFile", "3.Template_thong_ke_cong_viec_theo_trang_thai.xlsx");
+            string workingFile = Path.Combine(webRootPath, "TemplateFile", $"3.Template_thong_ke_cong_viec_theo_trang_thai_{Guid.NewGuid()}_virtual.xlsx");
+            File.Copy(templateFile, workingFile, true);
             Workbook workbook = new Workbook();
             try
             {
-                workbook.LoadFromFile(fFile);
+                workbook.LoadFromFile(workingFile);
                 Worksheet sheet = workbook.Worksheets[0];
                 var tableRow = CreateStyleTableRow(workbook);
 
@@ -166,14 +166,14 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             catch(Exception e)
             {
                 workbook.Dispose();
-                File.Delete(fFile);
+                File.Delete(workingFile);
                 return null;
             }
             
             workbook.SaveToStream(memoryStream);
 
             workbook.Dispose();
-            File.Delete(fFile);
+            File.Delete(workingFile);
 
             return memoryStream;
         }

@@ -53,8 +53,8 @@ namespace GALREVAN.IntegratedProjectManagement.Business
                 // Reached when no default setting with a connection string exists, so the
                 // connection string is read straight from the "ProjectReportDbSettings" section
                 // instead.
-                var dbSetings = configuration.GetSection("ProjectReportDbSettings").Get<ProjectReportDbSettings>();
-                services.AddDbContextPool<ProjectReportDbContext>(x => x.UseSqlServer(dbSetings.ConnectionString));
+                var dbSettings = configuration.GetSection("ProjectReportDbSettings").Get<ProjectReportDbSettings>();
+                services.AddDbContextPool<ProjectReportDbContext>(x => x.UseSqlServer(dbSettings.ConnectionString));
             }
 
 
