@@ -86,9 +86,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
             }
             if (queryModel.StatusObj != null && queryModel.StatusObj.Any())
             {
-                // Status values must be numeric strings; anything else throws a FormatException
-                // before the query runs.
-                var listStatus = queryModel.StatusObj?.Select(x => Convert.ToInt32(x)).ToList();
+                // Statuses are compared by their numeric value.
+                var listStatus = queryModel.StatusObj.Select(x => Convert.ToInt32(x)).ToList();
                 predicate = predicate.And(q => listStatus.Contains(q.Status));
                 query = query.Where(predicate);
             }

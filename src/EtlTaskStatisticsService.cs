@@ -38,10 +38,8 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
 
             q = BuildQuery(q, queryModel);
 
-            var res = await q.GetPagedAsync(
+            return await q.GetPagedAsync(
                queryModel.CurrentPage.Value, queryModel.PageSize.Value, queryModel.Sort);
-
-            return res;
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                         }
                         sheet.Range[$"B{i + 2}"].Style = tableRow;
 
-                        sheet.Range[$"C{i + 2}"].NumberValue = (double)listData[i].NumberTasks;
+                        sheet.Range[$"C{i + 2}"].NumberValue = listData[i].NumberTasks;
                         sheet.Range[$"C{i + 2}"].Style = tableRow;
                         sheet.Range[$"C{i + 2}"].Style.HorizontalAlignment = HorizontalAlignType.Right;
                     }
@@ -98,7 +98,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 // rows than the total, it lands below a gap.
                 sheet.Range[$"C{res.TotalRecords + 4}"].Text = "Tổng số bản ghi: " + res.TotalRecords;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On failure the working copy is deleted too, so no partial file remains in the
                 // template folder.
@@ -153,7 +153,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                         sheet.Range[$"B{i + 2}"].Text = TranslateStatusToVietnamese((PmStatusEnums)listData[i].Status);
                         sheet.Range[$"B{i + 2}"].Style = tableRow;
 
-                        sheet.Range[$"C{i + 2}"].NumberValue = (double)listData[i].NumberTasks;
+                        sheet.Range[$"C{i + 2}"].NumberValue = listData[i].NumberTasks;
                         sheet.Range[$"C{i + 2}"].Style = tableRow;
                         sheet.Range[$"C{i + 2}"].Style.HorizontalAlignment = HorizontalAlignType.Right;
                     }
@@ -163,7 +163,7 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 // C29.
                 sheet.Range[$"C{res.TotalRecords + 4}"].Text = "Tổng số bản ghi: " + res.TotalRecords;
             }
-            catch(Exception e)
+            catch (Exception)
             {
                 workbook.Dispose();
                 File.Delete(workingFile);

@@ -72,7 +72,6 @@ namespace GALREVAN.ProjectManagement.ExtendBusiness.Statistics
                 await InsertDataTaskStatisticsItHelpdeskByService(applicationId, yearStatistic);
                 await InsertDataTaskStatisticsItHelpdeskByType(applicationId, yearStatistic);
             }
-            await Task.Delay(0);
         }
         
     }
